@@ -1,4 +1,13 @@
 using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.Linq;
+using System.Text;
+using ZXing;
+using QrLevel = ZXing.QrCode.Internal.ErrorCorrectionLevel;
+using QrVersion = ZXing.QrCode.Internal.Version;
+using static ZXing.BarcodeFormat;
+using static ZXing.ResultMetadataType;
 
 namespace PrivaNix
 {
@@ -41,6 +50,66 @@ namespace PrivaNix
         private int m_Threshold;
         private BarcodeTypeEnum m_Type;
         private string m_TypeString;
+
+        internal Barcode(Result result, BarcodeTypeEnum type, int page, int threshold)
+        {
+            ResultPoint[] points = result.ResultPoints;
+            // The points that the reading direction runs from and to (-1: the last one), and the
+            // one that the start edge runs to.
+            int[] edge = result.BarcodeFormat switch
+            {
+                QR_CODE => new[] { 1, 2, 0 },
+                DATA_MATRIX => new[] { 0, 3, 1 },
+                PDF_417 => new[] { 0, 2, 1 },
+                _ => new[] { 0, -1, 0 },
+            };
+            ResultPoint start = points[edge[0]], end = points[edge[1] < 0 ? points.Length - 1 : edge[1]];
+            ResultPoint cross = points[edge[2]];
+            m_barcodeString = result.Text;
+            m_barcodeData = Metadata(result, BYTE_SEGMENTS) is List<byte[]> segments
+                ? segments.SelectMany(segment => segment).ToArray() : Encoding.UTF8.GetBytes(result.Text);
+            m_Type = type;
+            m_TypeString = type.ToString().Substring(3);
+            m_Left = (int)points.Min(p => p.X);
+            m_Top = (int)points.Min(p => p.Y);
+            m_Right = (int)points.Max(p => p.X);
+            m_Bottom = (int)points.Max(p => p.Y);
+            m_BoundingRectangle = Rectangle.FromLTRB(m_Left, m_Top, m_Right, m_Bottom);
+            m_BorderStartX1 = (int)start.X;
+            m_BorderStartY1 = (int)start.Y;
+            m_BorderStartX2 = (int)cross.X;
+            m_BorderStartY2 = (int)cross.Y;
+            m_BorderEndX1 = (int)end.X;
+            m_BorderEndY1 = (int)end.Y;
+            m_BorderEndX2 = (int)(end.X + cross.X - start.X);
+            m_BorderEndY2 = (int)(end.Y + cross.Y - start.Y);
+            // PDF417's points stay those of the upright symbol, so its turn comes from the decoder.
+            double angle = Math.Atan2(end.Y - start.Y, end.X - start.X) * 180 / Math.PI
+                + (result.BarcodeFormat == PDF_417 ? (int)Metadata(result, ORIENTATION) : 0);
+            m_Angle = (float)((angle % 360 + 360) % 360);
+            // Left to right, top to bottom, right to left, bottom to top.
+            m_Orientation = (BarcodeOrientationEnum)new[] { 1, 4, 2, 8 }[(int)Math.Round(m_Angle / 90) % 4];
+            m_OrientationString = m_Orientation.ToString().Substring(3);
+            m_Page = page;
+            m_Threshold = threshold;
+            string level = Metadata(result, ERROR_CORRECTION_LEVEL) as string;
+            m_ErrorCorrectionLevel = level == null ? 0 : int.TryParse(level, out int parsed) ? parsed : "LMQH".IndexOf(level);
+            m_NumErrorsCorrected = Metadata(result, ERRORS_CORRECTED) as int? ?? 0;
+            if (result.BarcodeFormat == DATA_MATRIX)
+                m_DataMatrix_NumErrorsCorrected = m_NumErrorsCorrected;
+            if (result.BarcodeFormat != QR_CODE)
+                return;
+            // The version whose data codewords at this level are the result's raw bytes.
+            QrLevel qrLevel = new[] { QrLevel.L, QrLevel.M, QrLevel.Q, QrLevel.H }[m_ErrorCorrectionLevel];
+            m_QRVersion = Enumerable.Range(1, 40).Select(QrVersion.getVersionForNumber).First(version =>
+                version.TotalCodewords - version.getECBlocksForLevel(qrLevel).TotalECCodewords == result.RawBytes.Length).VersionNumber;
+            m_Dim1 = m_Dim2 = 17 + 4 * m_QRVersion;
+        }
+
+        internal static object Metadata(Result result, ResultMetadataType type)
+        {
+            return result.ResultMetadata != null && result.ResultMetadata.TryGetValue(type, out object value) ? value : null;
+        }
 
         public string BarcodeString { get { return m_barcodeString; } }
         /// <summary>
