@@ -6,6 +6,7 @@ using System.Text;
 using ZXing;
 using QrLevel = ZXing.QrCode.Internal.ErrorCorrectionLevel;
 using QrVersion = ZXing.QrCode.Internal.Version;
+using static PrivaNix.BarcodeOrientationEnum;
 using static ZXing.BarcodeFormat;
 using static ZXing.ResultMetadataType;
 
@@ -87,8 +88,7 @@ namespace PrivaNix
             double angle = Math.Atan2(end.Y - start.Y, end.X - start.X) * 180 / Math.PI
                 + (result.BarcodeFormat == PDF_417 ? (int)Metadata(result, ORIENTATION) : 0);
             m_Angle = (float)((angle % 360 + 360) % 360);
-            // Left to right, top to bottom, right to left, bottom to top.
-            m_Orientation = (BarcodeOrientationEnum)new[] { 1, 4, 2, 8 }[(int)Math.Round(m_Angle / 90) % 4];
+            m_Orientation = new[] { BO_LeftToRight, BO_TopToBottom, BO_RightToLeft, BO_BottomToTop }[(int)Math.Round(m_Angle / 90) % 4];
             m_OrientationString = m_Orientation.ToString().Substring(3);
             m_Page = page;
             m_Threshold = threshold;
